@@ -1,0 +1,11 @@
+using QManagement.Models;
+
+namespace QManagement.Contracts;
+
+/// <summary>
+/// Gives access to the terminal settings.
+/// </summary>
+public interface ITerminalService
+{
+    TerminalConfiguration GetConfiguration();
+}
