@@ -270,13 +270,13 @@ namespace Custom.CalriNo
 			{
 				throw new CalriNoWrapException(CalriNoWrapException.CalriNoWrapError.ERR_LIBRARY_NOTINIZIALIZED);
 			}
+			// A null device reads the general library variables (ID 0), as in InitLibrary.
+			uint deviceID = 0;
 			if (device != null)
 			{
 				try
 				{
-					// Reading deviceID here only probes the device object. An object that is not
-					// null but not usable fails at this point and is reported as not initialized.
-					_ = device.deviceID;
+					deviceID = device.deviceID;
 				}
 				// NB: device non nullo ma oggetto C# non inizializzato, posso avere un exception
 				catch (Exception e)
@@ -284,8 +284,14 @@ namespace Custom.CalriNo
 					throw new CalriNoWrapException(CalriNoWrapException.CalriNoWrapError.ERR_LIBRARY_NOTINIZIALIZED);
 				}
 			}
+			object value = null;
+			uint outresult = this.llLibrary.GetVariable(deviceID, var, ref value);
+			if (!CalriNoWrapException.IsSuccess(outresult))
+			{
+				throw new CalriNoWrapException(outresult);
+			}
 			Log.Write(Log.MFNAMECLASS(), Log.VERBOSITY_FUNCTIONS, "End");
-			return null;
+			return value;
 		}
 		/// <summary>Write the value <paramref name="value"/> to the library variable
 		/// <paramref name="var"/> in device <paramref name="device"/>.</summary>

@@ -105,7 +105,12 @@ namespace Custom.CalriNo
                 {
                     Rectangle SourceRegion = new Rectangle(0, 0, source.Width, source.Height);
                     outBitmap = new Bitmap(SourceRegion.Width, SourceRegion.Height, PixelFormat.Format24bppRgb);
-                    outBitmap.SetResolution(source.HorizontalResolution, source.VerticalResolution);
+                    // A bitmap made in memory has no resolution under libgdiplus, and SetResolution
+                    // refuses 0: the failure would leave the copy blank.
+                    if (source.HorizontalResolution > 0 && source.VerticalResolution > 0)
+                    {
+                        outBitmap.SetResolution(source.HorizontalResolution, source.VerticalResolution);
+                    }
                     Graphics grOut = Graphics.FromImage(outBitmap);
 
                     // DrawImage with a rectangle scales the source to it. Using the source's own
