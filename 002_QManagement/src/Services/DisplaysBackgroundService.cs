@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using QManagement.Contracts;
 using QManagement.Enums;
 using QManagement.Models;
-using QManagement.Utililities;
+using QManagement.Utillities;
 
 namespace QManagement.Services
 {

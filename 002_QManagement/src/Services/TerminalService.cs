@@ -4,7 +4,7 @@ using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using QManagement.Contracts;
 using QManagement.Models;
-using QManagement.Utililities;
+using QManagement.Utillities;
 
 
 namespace QManagement.Services

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 using System.Text.Json;
 using Microsoft.Extensions.Logging;
 using QManagement.Contracts;
@@ -8,6 +9,9 @@ using QManagement.Ticket;
 
 namespace QManagement.Services
 {
+    // WebView2 hands host objects to the page through COM.
+    [ComVisible(true)]
+    [ClassInterface(ClassInterfaceType.AutoDual)]
     public class WebView2CallbackHandler : IWebView2CallbackHandler
     {
         private readonly ILogger<WebView2CallbackHandler> logger;

@@ -2,7 +2,7 @@ using System.Printing;
 using System.Windows;
 using System.Windows.Controls;
 using QManagement.Models;
-using QManagement.Utililities;
+using QManagement.Utillities;
 
 
 namespace QManagement.UserControls

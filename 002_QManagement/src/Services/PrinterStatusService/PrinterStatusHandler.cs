@@ -1,6 +1,6 @@
 using Microsoft.Extensions.Logging;
 using QManagement.Contracts;
-using QManagement.Utililities;
+using QManagement.Utillities;
 using static Custom.CalriNo.CalriNoWrap;
 using Custom.CalriNo;
 using QManagement.Models;
@@ -139,7 +139,7 @@ internal class PrinterStatusHandler : IPrinterStatusHandler
             try
             {
                 customWndAPIWrap = new Custom.CalriNo.CalriNoWrap(
-                    CcwLogVerbosity.CCWLV_3DIGITS, null);
+                    CcwLogVerbosity.CCW_LOG_WARNING, null);
                 customWndAPIWrap.InitLibrary();
             }
             catch (Exception ex)
