@@ -36,7 +36,7 @@ internal partial class MainWindow : Window
     {
         this.ShowMessage(GlobalConstants.LOADING);
         var isConnected = await this.displayClient.CheckInternetAsync();
-        this.InternetConnectionChecked(this, new InternetConnectionEventArgs { IsConnected = isConnected });
+        this.SwitchView(this, new InternetConnectionEventArgs { IsConnected = isConnected });
         this.displaysBackgroundService.Start();
     }
 
@@ -44,7 +44,7 @@ internal partial class MainWindow : Window
     /// Connected: the page, with the callback handler as the host object "callbackHandler";
     /// otherwise the no-connection text.
     /// </summary>
-    private async void InternetConnectionChecked(object? sender, InternetConnectionEventArgs e)
+    private async void SwitchView(object? sender, InternetConnectionEventArgs e)
     {
         if (!e.IsConnected)
         {

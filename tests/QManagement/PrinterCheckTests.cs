@@ -89,14 +89,14 @@ public class PrinterCheckTests : IDisposable
     }
 
     [Fact]
-    public void A_ticket_is_not_printed_when_the_cover_is_open()
+    public void A_ticket_is_not_printed_when_the_printer_is_out_of_paper()
     {
-        new TestDevices(coverOpen: true);
+        new TestDevices(paperCm: 0);
 
         this.FromPage("TG2480", handler => handler.PrintTicket("{\"ticket_number\":\"A043\"}"));
 
         Assert.Empty(this.printed);
-        Assert.Equal("printerUncovered", this.checkedPrinter!.FailMessageKey);
+        Assert.Equal("printerOutOfPaper", this.checkedPrinter!.FailMessageKey);
     }
 
     [Fact]
