@@ -78,9 +78,11 @@ namespace Custom.CalriNo
 			if (this.libraryInitialized)
 			{
 				uint idresult = this.llLibrary.DeInitLibrary();
+				// An exception thrown on the finalizer thread would end the process, so a failed
+				// de-initialization is only logged here.
 				if (!CalriNoWrapException.IsSuccess(idresult))
 				{
-					throw new CalriNoWrapException(idresult);
+					Log.Write(Log.MFNAMECLASS(), Log.VERBOSITY_INFO, String.Format("DeInitLibrary failed:{0:X8}", idresult));
 				}
 				this.libraryInitialized = false;
 			}
@@ -161,8 +163,8 @@ namespace Custom.CalriNo
 			{
 				object tmpvarb = new uint();
 				// The signature read from the C library must equal the one this wrapper was built
-				// for. On a mismatch the exception leaves libraryInitialized false, so every later
-				// call fails with ERR_LIBRARY_NOTINIZIALIZED.
+				// for. On a mismatch the C library is de-initialized again and the exception leaves
+				// libraryInitialized false, so every later call fails with ERR_LIBRARY_NOTINIZIALIZED.
 				this.llLibrary.GetVariable(0u, "library_signature_id", ref tmpvarb);
 				uint sessionLibrarySignID = (uint)tmpvarb;
 				// X8 pads to eight hex digits, so a signature of 0x1A2B is logged as 00001A2B.
@@ -170,6 +172,7 @@ namespace Custom.CalriNo
 				Log.Write(Log.MFNAMECLASS(), Log.VERBOSITY_INFO, String.Format("Current SignID:{0:X8}", LibrarySignID.CURRENT_LIBRARY_SIGNATURE_ID));
 				if (sessionLibrarySignID != LibrarySignID.CURRENT_LIBRARY_SIGNATURE_ID)
 				{
+					this.llLibrary.DeInitLibrary();
 					throw new CalriNoWrapException(CalriNoWrapException.CalriNoWrapError.ERR_LIBRARY_INCOMPATIBLE_DLL);
 				}
 				// inizializzazione avvenuta

@@ -140,7 +140,16 @@ namespace Custom.CalriNo
         ~FendaTecWndDevice()
         {
             Log.Write(Log.MFNAMECLASS(), Log.VERBOSITY_FUNCTIONS, $"Begin");
-            Terminate();
+            // An exception thrown on the finalizer thread would end the process, so a failed close
+            // is only logged here.
+            try
+            {
+                Terminate();
+            }
+            catch (CalriNoWrapException ex)
+            {
+                Log.Write(Log.MFNAMECLASS(), Log.VERBOSITY_INFO, $"Close failed:{ex.ErrorDescription}");
+            }
             Log.Write(Log.MFNAMECLASS(), Log.VERBOSITY_FUNCTIONS, $"End");
         }
         /// <summary>
@@ -481,7 +490,9 @@ namespace Custom.CalriNo
             // values.
             LibraryCStruct.PrinterStatusStruct partstatus = new LibraryCStruct.PrinterStatusStruct();
 
+            SpinWait.SpinUntil(() => Interlocked.CompareExchange(ref usingResourceDevice, LOCK, UNLOCK) == UNLOCK);
             UInt32 result = llLibrary.GetPrinterFullStatus(deviceID, ref StatusT1byte, ref partstatus);
+            Interlocked.Exchange(ref usingResourceDevice, UNLOCK);
 
             if (!CalriNoWrapException.IsSuccess(result))
             {

@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Reflection;
 using Custom.CalriNo;
 using static Custom.CalriNo.CalriNoWrapException;
 using static Custom.CalriNo.FendaTecWndDevice;
@@ -43,6 +44,21 @@ public class PrinterDeviceTests
         Assert.Equal(1, printer.GetCounter(DevCounterType.PAPER_PRINTED));
         Assert.Equal(8, printer.GetCounter(DevCounterType.TOTAL_PAPER_REM));
         Assert.Equal(35, printer.GetCounter(DevCounterType.HEAD_TEMPERATURE));
+    }
+
+    [Fact]
+    public void Status_waits_while_another_call_holds_the_device()
+    {
+        new TestDevices();
+        FendaTecWndDevice printer = OpenUsbPrinter(InitializedLibrary());
+        FieldInfo deviceLock = typeof(FendaTecWndDevice).GetField("usingResourceDevice", BindingFlags.NonPublic | BindingFlags.Instance)!;
+
+        deviceLock.SetValue(printer, 1);
+        Task<PrinterStatus> status = Task.Run(() => printer.GetPrinterFullStatus());
+
+        Assert.False(status.Wait(300));
+        deviceLock.SetValue(printer, 0);
+        Assert.True(status.Wait(5000));
     }
 
     [Fact]
@@ -231,6 +247,12 @@ public class PrinterDeviceTests
         Fails(CalriNoWrapError.ERR_DEVICE_NOT_OPEN, () => printer.PrinterIsReady());
         FendaTecWndDevice again = OpenUsbPrinter(InitializedLibrary());
         Assert.Equal(0, again.GetCounter(DevCounterType.NUM_POWERON));
+
+        // A device gone before the finalizer closes it: the failed close must not escape the finalizer.
+        FendaTecWndDevice gone = OpenUsbPrinter(InitializedLibrary());
+        GC.SuppressFinalize(gone);
+        typeof(FendaTecWndDevice).GetField("deviceID", BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(gone, 0xDEADu);
+        typeof(FendaTecWndDevice).GetMethod("Finalize", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(gone, null);
     }
 
     [Fact]
