@@ -59,16 +59,15 @@ namespace QManagement.Services
             {
 
                 this.logger.LogInformation("Send message: {initialMessage} to {locationIp}", initialMessage, locationIp);
-                // The message is joined into the query unencoded, so characters such as & or
-                // spaces reach the URL as they are.
-                string url = "http://" + locationIp + ":8085" + "/writeonled?ip=" + display.Ip + "&text=" + message + "&bright=" + bright;
+                // The message is escaped, so characters such as & or # stay part of the text.
+                string url = "http://" + locationIp + ":8085" + "/writeonled?ip=" + display.Ip + "&text=" + Uri.EscapeDataString(message) + "&bright=" + bright;
                 await this.httpClient.GetStringAsync(url);
             }
             catch (Exception ex)
             {
                 // A failed send is only logged and never rethrown, so one failing display does not
                 // stop the others.
-                var msg = string.IsNullOrEmpty(message) || message != " " ? "mesaj gol de inchidere" : initialMessage;
+                var msg = string.IsNullOrEmpty(message) || message == " " ? "mesaj gol de inchidere" : initialMessage;
                 var logMessage = $"Send message: {msg} to {locationIp} failed.";
                 this.logger.LogError("Exception:{ex}, Message {logMessage}", ex, logMessage);
             }

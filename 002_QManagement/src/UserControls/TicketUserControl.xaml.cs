@@ -75,8 +75,10 @@ namespace QManagement.UserControls
             var rotatedHeight = Utils.CmToPx(8);
             var rotatedWidth = Utils.CmToPx(8);
 
+            using var printServer = new PrintServer();
+            using var printQueue = new PrintQueue(printServer, printerName);
             PrintDialog printDialog = new PrintDialog();
-            printDialog.PrintQueue = new PrintQueue(new PrintServer(), printerName);
+            printDialog.PrintQueue = printQueue;
             var printTicket = printDialog.PrintTicket;
 
             printTicket.PageOrientation = PageOrientation.Portrait;
@@ -110,9 +112,9 @@ namespace QManagement.UserControls
 
         private static string AdjustnameText(TicketModel ticketModel)
         {
-            // Without a location name the fixed institution name is used; otherwise only the first
-            // four characters are taken, so a name shorter than four throws.
-            string institutionName = string.IsNullOrEmpty(ticketModel.LocationName) ? INSTITUTION_NAME : ticketModel.LocationName[..4];
+            // Without a location name the fixed institution name is used; otherwise at most the
+            // first four characters are taken.
+            string institutionName = string.IsNullOrEmpty(ticketModel.LocationName) ? INSTITUTION_NAME : ticketModel.LocationName[..Math.Min(4, ticketModel.LocationName.Length)];
             // This compares the already cut text, so the county is left out only when the result
             // equals this value exactly.
             if (institutionName == "IXRIDEX")

@@ -35,6 +35,12 @@ internal class PrinterStatusHandler : IPrinterStatusHandler
     /// </summary>
     private bool statusRefreshing;
 
+    /// <summary>
+    /// Guards statusRefreshing and the device handle between GetDeviceStatus and the polling
+    /// thread, which holds it while it reads the status.
+    /// </summary>
+    private readonly object statusLock = new();
+
     private readonly ILogger<PrinterStatusHandler> logger;
     private readonly ITerminalService terminalService;
 
@@ -58,9 +64,12 @@ internal class PrinterStatusHandler : IPrinterStatusHandler
         try
         {
             // Closes the handle from the previous request before a new one is opened over it.
-            if (fendaTecWndDevice != null)
+            lock (statusLock)
             {
-                TerminateDevice();
+                if (fendaTecWndDevice != null)
+                {
+                    TerminateDevice();
+                }
             }
 
             var usbDevice = GetUsbDevice();
@@ -69,7 +78,7 @@ internal class PrinterStatusHandler : IPrinterStatusHandler
             // the waiting scanner is still released.
             if (usbDevice == null)
             {
-                lock ((object)statusRefreshing)
+                lock (statusLock)
                 {
                     statusRefreshing = false;
 
@@ -80,12 +89,12 @@ internal class PrinterStatusHandler : IPrinterStatusHandler
                 }
             }
 
-            // If the library never initialised, customWndAPIWrap is null and the device stays
-            // null, so the poll raises no event.
-            fendaTecWndDevice = customWndAPIWrap?.OpenPrinterUSB(usbDevice);
-
-            lock ((object)statusRefreshing)
+            lock (statusLock)
             {
+                // If the library never initialised, customWndAPIWrap is null and the device stays
+                // null, so the poll raises no event.
+                fendaTecWndDevice = customWndAPIWrap?.OpenPrinterUSB(usbDevice);
+
                 // Arms the polling thread; it reads the status on its next pass, within about 25
                 // ms.
                 statusRefreshing = true;
@@ -215,7 +224,7 @@ internal class PrinterStatusHandler : IPrinterStatusHandler
     {
         while (true)
         {
-            lock ((object)statusRefreshing)
+            lock (statusLock)
             {
                 if (statusRefreshing)
                 {

@@ -8,6 +8,7 @@ namespace QManagement.Services.PrinterStatusService;
 public class PrinterStatusScanner : IPrinterStatusScanner
 {
     private PrinterScanningState printerScanSafe;
+    private readonly object scanLock = new();
     private PrinterStatusProperties properties = new();
 
     private readonly IPrinterStatusHandler printerStatusHandler;
@@ -34,7 +35,7 @@ public class PrinterStatusScanner : IPrinterStatusScanner
     /// </summary>
     public PrinterStatusProperties GetPrinterStatus()
     {
-        lock ((object)printerScanSafe)
+        lock (scanLock)
         {
             if (printerScanSafe == PrinterScanningState.Scanning)
             {
@@ -58,7 +59,7 @@ public class PrinterStatusScanner : IPrinterStatusScanner
         {
             Thread.Sleep(1000);
 
-            lock ((object)printerScanSafe)
+            lock (scanLock)
             {
                 if (printerScanSafe == PrinterScanningState.Done)
                 {
@@ -76,7 +77,7 @@ public class PrinterStatusScanner : IPrinterStatusScanner
     /// </summary>
     private void PrinterPropertiesRefreshed(object? sender, PrinterStatusEventArgs e)
     {
-        lock ((object)printerScanSafe)
+        lock (scanLock)
         {
             if (printerScanSafe != PrinterScanningState.Scanning)
             {
