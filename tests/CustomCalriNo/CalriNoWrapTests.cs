@@ -4,7 +4,7 @@ using static QManagement.Tests.TestDevices;
 
 namespace QManagement.Tests.CustomCalriNo;
 
-/// <summary>Jobs 1-7: the library's life, variables, open mode and the four ways to a printer.</summary>
+/// <summary>The library's life, variables, open mode and the four ways to a printer.</summary>
 public class CalriNoWrapTests
 {
     [Fact]

@@ -8,7 +8,8 @@ using static QManagement.Tests.TestDevices;
 
 namespace QManagement.Tests.CustomCalriNo;
 
-/// <summary>Jobs 8-15 on an open printer, and the error paths they rest on.</summary>
+/// <summary>Info, status, printing, paper handling, raw communication and device control on an open
+/// printer, and the error paths they rest on.</summary>
 public class PrinterDeviceTests
 {
     [Fact]

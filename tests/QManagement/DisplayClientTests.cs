@@ -7,7 +7,7 @@ using static QManagement.Tests.QManagement.TerminalHost;
 
 namespace QManagement.Tests.QManagement;
 
-/// <summary>Jobs 18-19: the connection check and the LED displays switched by schedule.</summary>
+/// <summary>The connection check and the LED displays switched by schedule.</summary>
 public class DisplayClientTests
 {
     [Fact]

@@ -8,7 +8,7 @@ using static QManagement.Tests.QManagement.TerminalHost;
 namespace QManagement.Tests.QManagement;
 
 /// <summary>
-/// Jobs 20-21: the page's printer check and ticket print, through the printer library's stand-in
+/// The page's printer check and ticket print, through the printer library's stand-in
 /// and the CUPS queue "TG2480-H" that .ci/run adds.
 /// </summary>
 public class PrinterCheckTests : IDisposable

@@ -6,7 +6,7 @@ using static QManagement.Tests.QManagement.TerminalHost;
 
 namespace QManagement.Tests.QManagement;
 
-/// <summary>Jobs 16-17: the configuration files, the terminal configuration and its token.</summary>
+/// <summary>The configuration files, the terminal configuration and its token.</summary>
 public class TerminalServiceTests
 {
     [Fact]
