@@ -41,14 +41,7 @@ namespace Custom.CalriNo
         /// <summary> The class constructor.</summary>
         public CalriNoWrap()
         {
-	        try
-	        {
-		        this.llLibrary = new LibraryC();
-	        }
-	        catch (CalriNoWrapException apiwrapex)
-	        {
-		        throw apiwrapex;
-	        }
+	        this.llLibrary = new LibraryC();
 	        // Logging starts disabled unless the registry sets a verbosity, and no log folder is
 	        // set unless the registry gives one.
 	        this.InitVerbosity(CcwLogVerbosity.CCW_LOG_DISABLED, null);
@@ -58,14 +51,7 @@ namespace Custom.CalriNo
         /// <param name="strLogFolderPath"> The folder path to the library log.</param>
         public CalriNoWrap(CcwLogVerbosity logVerbosity, string strLogFolderPath)
 		{
-			try
-			{
-				this.llLibrary = new LibraryC();
-			}
-			catch (CalriNoWrapException apiwrapex)
-			{
-				throw apiwrapex;
-			}
+			this.llLibrary = new LibraryC();
 			// Verbosity and folder are set after LibraryC is created, so a LibraryC failure leaves
 			// logging unconfigured.
 			this.InitVerbosity(logVerbosity, strLogFolderPath);
@@ -124,7 +110,7 @@ namespace Custom.CalriNo
                 }
             }
 			// la verbosity della libreria è su 4 bit
-			int newverbosity = (int)lverbosity & (int)0x0F;
+			int newverbosity = lverbosity & 0x0F;
 			if (newverbosity < 0)
 			{
 				// non dovrebbe mai succedere
@@ -161,12 +147,12 @@ namespace Custom.CalriNo
 			// call will try again.
 			if (idresult == 0)
 			{
-				object tmpvarb = new uint();
+				object signatureValue = new uint();
 				// The signature read from the C library must equal the one this wrapper was built
 				// for. On a mismatch the C library is de-initialized again and the exception leaves
 				// libraryInitialized false, so every later call fails with ERR_LIBRARY_NOTINIZIALIZED.
-				this.llLibrary.GetVariable(0u, "library_signature_id", ref tmpvarb);
-				uint sessionLibrarySignID = (uint)tmpvarb;
+				this.llLibrary.GetVariable(0u, "library_signature_id", ref signatureValue);
+				uint sessionLibrarySignID = (uint)signatureValue;
 				// X8 pads to eight hex digits, so a signature of 0x1A2B is logged as 00001A2B.
 				Log.Write(Log.MFNAMECLASS(), Log.VERBOSITY_INFO, String.Format("Library SignID:{0:X8}", sessionLibrarySignID));
 				Log.Write(Log.MFNAMECLASS(), Log.VERBOSITY_INFO, String.Format("Current SignID:{0:X8}", LibrarySignID.CURRENT_LIBRARY_SIGNATURE_ID));
@@ -241,10 +227,7 @@ namespace Custom.CalriNo
 			if (!CalriNoWrapException.IsSuccess(outresult))
 			{
 				Log.Write(Log.MFNAMECLASS(), Log.VERBOSITY_INFO, "Impossible to get C library release");
-				if (!CalriNoWrapException.IsSuccess(outresult))
-				{
-					throw new CalriNoWrapException(outresult);
-				}
+				throw new CalriNoWrapException(outresult);
 			}
 			else
 			{
@@ -282,7 +265,7 @@ namespace Custom.CalriNo
 					deviceID = device.deviceID;
 				}
 				// NB: device non nullo ma oggetto C# non inizializzato, posso avere un exception
-				catch (Exception e)
+				catch (Exception)
 				{
 					throw new CalriNoWrapException(CalriNoWrapException.CalriNoWrapError.ERR_LIBRARY_NOTINIZIALIZED);
 				}
@@ -332,7 +315,7 @@ namespace Custom.CalriNo
 					deviceID = ((FendaTecWndDevice)device).deviceID;
 				}
 				// NB: device non nullo ma oggetto C# non inizializzato, posso avere un exception
-				catch (Exception e)
+				catch (Exception)
 				{
 					throw new CalriNoWrapException(CalriNoWrapException.CalriNoWrapError.ERR_LIBRARY_NOTINIZIALIZED);
 				}
@@ -746,7 +729,6 @@ namespace Custom.CalriNo
 			// above ends the call.
 			uint printerFullStatusID = 0;
 			LibraryCStruct.PrinterStatusStruct printerFullStatusStruct = new LibraryCStruct.PrinterStatusStruct();
-			printerFullStatusStruct = default(LibraryCStruct.PrinterStatusStruct);
 			uint outresult = this.llLibrary.GetInstalledPrinterFullStatus(strPrinterName, ref printerFullStatusID, ref printerFullStatusStruct);
 			if (!CalriNoWrapException.IsSuccess(outresult))
 			{

@@ -165,14 +165,14 @@ namespace Custom.CalriNo
             // second CloseDevice.
             if (deviceID == 0)
             {
-                Log.Write(Log.MFNAMECLASS(), Log.VERBOSITY_INFO, String.Format($"Device already closed"));
+                Log.Write(Log.MFNAMECLASS(), Log.VERBOSITY_INFO, $"Device already closed");
                 return;
             }
 
             // NOTE! We don't check if device is locked to avoid LOCK overlapping between methods in the same thread.
 
             // Call CloseDevice
-            Log.Write(Log.MFNAMECLASS(), Log.VERBOSITY_INFO, String.Format($"Closing device with ID:{deviceID:X8}"));
+            Log.Write(Log.MFNAMECLASS(), Log.VERBOSITY_INFO, $"Closing device with ID:{deviceID:X8}");
             UInt32 result = llLibrary.CloseDevice(deviceID);
             if (CalriNoWrapException.IsSuccess(result))
             {
@@ -660,7 +660,7 @@ namespace Custom.CalriNo
             // buffer is costly.
             if (Log.BLogVerbosity >= Log.VERBOSITY_DATA)
             {
-                Log.WriteBuffer(Log.MFNAMECLASS(), Log.VERBOSITY_DATA, String.Format($"<RawBuffer>:"), pRawBuffer, 0, pRawBuffer.Length);
+                Log.WriteBuffer(Log.MFNAMECLASS(), Log.VERBOSITY_DATA, $"<RawBuffer>:", pRawBuffer, 0, pRawBuffer.Length);
             }
 
             LibraryCStruct.PrintImageStruct printImageS = printImage.ToPrintImageStruct();
@@ -718,7 +718,7 @@ namespace Custom.CalriNo
             Log.Write(Log.MFNAMECLASS(), Log.VERBOSITY_INFO, $"<PrintImageSettings>:{printImage.ToString()}");
             if (Log.BLogVerbosity >= Log.VERBOSITY_DATA)
             {
-                Log.WriteBuffer(Log.MFNAMECLASS(), Log.VERBOSITY_DATA, String.Format($"<RawBuffer>:"), imageBuffer, 0, imageBuffer.Length);
+                Log.WriteBuffer(Log.MFNAMECLASS(), Log.VERBOSITY_DATA, $"<RawBuffer>:", imageBuffer, 0, imageBuffer.Length);
             }
 
             LibraryCStruct.PrintImageStruct printImageS = printImage.ToPrintImageStruct();
@@ -795,7 +795,7 @@ namespace Custom.CalriNo
             {
                 // Barcode bytes may not be printable text, so they are logged as a buffer dump
                 // rather than in a string.
-                Log.WriteBuffer(Log.MFNAMECLASS(), Log.VERBOSITY_DATA, String.Format($"<Brc Buffer>:"), bBrcBuffer, 0, bBrcBuffer.Length);
+                Log.WriteBuffer(Log.MFNAMECLASS(), Log.VERBOSITY_DATA, $"<Brc Buffer>:", bBrcBuffer, 0, bBrcBuffer.Length);
             }
 
             LibraryCStruct.PrintBarcodeStruct brcStruct = printBarcode.ToPrintBarcodeStruct();
@@ -1083,11 +1083,11 @@ namespace Custom.CalriNo
             // leaves a trace at that level.
             if (Log.BLogVerbosity >= Log.VERBOSITY_DATA && dataRead != null && dataRead.Length > 0)
             {
-                Log.WriteBuffer(Log.MFNAMECLASS(), Log.VERBOSITY_DATA, String.Format($"<Read Buffer>:"), dataRead, 0, dataRead.Length);
+                Log.WriteBuffer(Log.MFNAMECLASS(), Log.VERBOSITY_DATA, $"<Read Buffer>:", dataRead, 0, dataRead.Length);
             }
             else if(dataRead == null || dataRead.Length <= 0)
             {
-                Log.Write(Log.MFNAMECLASS(), Log.VERBOSITY_DATA, String.Format($"<Read Buffer>: Null or Empty"));
+                Log.Write(Log.MFNAMECLASS(), Log.VERBOSITY_DATA, $"<Read Buffer>: Null or Empty");
             }
 
             Log.Write(Log.MFNAMECLASS(), Log.VERBOSITY_FUNCTIONS, $"End");
@@ -1111,7 +1111,7 @@ namespace Custom.CalriNo
             }
             if (Log.BLogVerbosity >= Log.VERBOSITY_DATA)
             {
-                Log.WriteBuffer(Log.MFNAMECLASS(), Log.VERBOSITY_DATA, String.Format($"<Write Buffer>:"), bDataToWrite, 0, bDataToWrite.Length);
+                Log.WriteBuffer(Log.MFNAMECLASS(), Log.VERBOSITY_DATA, $"<Write Buffer>:", bDataToWrite, 0, bDataToWrite.Length);
             }
 
             UInt32 uiWrittenBytes = 0;

@@ -101,7 +101,7 @@ namespace Custom.CalriNo
             string Msg;
 
             // X4 formats the short at 16-bit width, so 0x0DD4 prints "0DD4" and -1 prints "FFFF".
-            Msg = "<VID>:" + string.Format("{0:X4}", VID); ;
+            Msg = "<VID>:" + string.Format("{0:X4}", VID);
 
             Msg = Msg + "<PID>:" + string.Format("{0:X4}", PID);
 
