@@ -3,6 +3,7 @@ using System.Text.Encodings.Web;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
+using QManagement.Constants;
 using QManagement.Contracts;
 using QManagement.Models;
 using QManagement.Utillities;
@@ -34,7 +35,7 @@ namespace QManagement.Services
                 this.logger.LogInformation("Get data for location schedule");
                 // The token is URL-encoded twice before going into the path; an absent token gives
                 // an empty last segment.
-                var url = $"{configuration.ServerRootUrl}/api/location/schedule" + "/" +
+                var url = configuration.ServerRootUrl + UrlConstant.LOCATION_SCHEDULE_ENDPOINT + "/" +
                           UrlEncoder.Default.Encode(
                               UrlEncoder.Default.Encode(this.tokenService.TerminalToken ?? string.Empty));
                 var jsonResult = await this.httpClient.GetStringAsync(url);

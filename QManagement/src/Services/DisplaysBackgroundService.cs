@@ -79,24 +79,24 @@ namespace QManagement.Services
             if (schedule.LedDisplays != null)
             {
                 var tasks = new List<Task>();
-                foreach (var cfg in schedule.LedDisplays)
+                foreach (var display in schedule.LedDisplays)
                 {
                     // Start sends the configured start message with the schedule's brightness; end
                     // sends a blank message with brightness 1.
-                    var time = type == DisplayMessageType.Start ? cfg?.Start : cfg?.End;
+                    var time = type == DisplayMessageType.Start ? display?.Start : display?.End;
                     var initialMessage = type == DisplayMessageType.Start
                         ? configuration.StartMessage ?? " "
                         : " ";
                     var bright = type == DisplayMessageType.Start
-                        ? schedule?.DisplayBright ?? null
+                        ? schedule.DisplayBright
                         : 1;
                     // A display is skipped without a time, without its own IP, or when the
                     // schedule has no location IP.
                     if (time.HasValue &&
                         Utils.InSameTimeInterval(time.Value, DateTime.Now.TimeOfDay, IntervalSeconds) &&
-                        cfg?.Ip != null && cfg != null && !string.IsNullOrEmpty(cfg.Ip) && schedule?.LocationIp != null)
+                        display != null && !string.IsNullOrEmpty(display.Ip) && schedule.LocationIp != null)
                     {
-                        tasks.Add(this.displayClient.SendGetMessageToIp(schedule.LocationIp, cfg,
+                        tasks.Add(this.displayClient.SendGetMessageToIp(schedule.LocationIp, display,
                             initialMessage, bright));
                     }
                 }

@@ -306,8 +306,7 @@ internal class PrinterStatusHandler : IPrinterStatusHandler
             {
             }
 
-            var timeTemp = DateTime.Now;
-            ts = timeTemp.Subtract(timeStart);
+            ts = DateTime.Now.Subtract(timeStart);
         }
         while (ts.TotalMilliseconds < millis);
     }

@@ -7,7 +7,7 @@ namespace QManagement.Services.PrinterStatusService;
 /// </summary>
 public class PrinterStatusScanner : IPrinterStatusScanner
 {
-    private PrinterScanningState printerScanSafe;
+    private PrinterScanningState scanningState;
     private readonly object scanLock = new();
     private PrinterStatusProperties properties = new();
 
@@ -37,13 +37,13 @@ public class PrinterStatusScanner : IPrinterStatusScanner
     {
         lock (scanLock)
         {
-            if (printerScanSafe == PrinterScanningState.Scanning)
+            if (scanningState == PrinterScanningState.Scanning)
             {
                 return null!;
             }
             else
             {
-                printerScanSafe = PrinterScanningState.Scanning;
+                scanningState = PrinterScanningState.Scanning;
             }
 
             lock (properties)
@@ -61,7 +61,7 @@ public class PrinterStatusScanner : IPrinterStatusScanner
 
             lock (scanLock)
             {
-                if (printerScanSafe == PrinterScanningState.Done)
+                if (scanningState == PrinterScanningState.Done)
                 {
                     lock (properties)
                     {
@@ -79,12 +79,12 @@ public class PrinterStatusScanner : IPrinterStatusScanner
     {
         lock (scanLock)
         {
-            if (printerScanSafe != PrinterScanningState.Scanning)
+            if (scanningState != PrinterScanningState.Scanning)
             {
                 return;
             }
 
-            printerScanSafe = PrinterScanningState.Done;
+            scanningState = PrinterScanningState.Done;
 
             if (e != null)
             {
