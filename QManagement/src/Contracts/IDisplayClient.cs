@@ -9,5 +9,5 @@ public interface IDisplayClient
 {
     Task<bool> CheckInternetAsync();
     Task<LocationSchedule> GetLocationScheduleAsync(TerminalConfiguration configuration);
-    Task SendGetMessageToIp(string locationIp, LedDisplay displayIp, string message = " ", int? bright = 1);
+    Task SendGetMessageToIp(string locationIp, LedDisplay display, string initialMessage = " ", int? bright = 1);
 }
